@@ -126,6 +126,10 @@ internal sealed class _SmallBasicProgram
 
     internal static void levelcompletesequence()
     {
+        GraphicsWindow.BrushColor = GraphicsWindow.BackgroundColor;
+        GraphicsWindow.FillRectangle(100, 115, 150, 15);
+        GraphicsWindow.BrushColor = "Black";
+        GraphicsWindow.DrawText(110, 115, "Level complete");
     }
 
     internal static void timerupdate()
@@ -396,6 +400,7 @@ internal sealed class _SmallBasicProgram
                 {
                     if ((Primitive.ConvertToBoolean(keyflagcurrent == 6))==true)
                     {
+                        mode = "exit";
                     }
                     ;
                 }
@@ -575,7 +580,7 @@ internal sealed class _SmallBasicProgram
     {
         if ((Primitive.ConvertToBoolean(levelendflag == "True"))==true)
         {
-            mode = "LevelEndSequence";
+            mode = "LevelCompleteSequence";
         }
         else
         {

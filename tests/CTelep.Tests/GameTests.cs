@@ -120,6 +120,26 @@ public class GameTests
     }
 
     [Fact]
+    public void LandingOnTheGoalStopsTheTimerAndCompletesTheLevel()
+    {
+        Press(Keys.Up, Keys.Up, Keys.Space, Keys.Down, Keys.Down, Keys.Space, Keys.Right, Keys.Up, Keys.Up, Keys.Space,
+            Keys.Right, Keys.Space, Keys.Left, Keys.Space, Keys.Down, Keys.Down, Keys.Space, Keys.Left, Keys.Up, Keys.Up,
+            Keys.Space, Keys.Down, Keys.Down);
+        Assert.Equal("normal", Field("mode").ToString());
+        Press(Keys.Space);
+        AssertPlayerAt(10, 5);
+        Assert.Equal("False", Field("istimerrunning").ToString());
+        Assert.Equal("LevelCompleteSequence", Field("mode").ToString());
+    }
+
+    [Fact]
+    public void QEndsTheGame()
+    {
+        Press(Keys.Q);
+        Assert.Equal("exit", Field("mode").ToString());
+    }
+
+    [Fact]
     public void TheEnemyPatrolsColumnTenBetweenRowsFiveAndTen()
     {
         var rows = Enumerable.Range(0, 200).Select(frame =>
