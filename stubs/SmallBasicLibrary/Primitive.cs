@@ -22,7 +22,7 @@ namespace Microsoft.SmallBasic.Library
 
         public override string ToString()
         {
-            return items == null ? text ?? "" : string.Concat(items.Select(item => item.Key + "=" + item.Value + ";"));
+            return items == null ? text ?? "" : string.Concat(items.Select(item => item.Key + "=" + item.Value.ToString() + ";"));
         }
 
         internal bool IsNumber(out decimal number)
