@@ -66,12 +66,12 @@ internal sealed class _SmallBasicProgram
     private static Primitive inputignored;
     private static Primitive mouseleftflag;
     private static Primitive mouserightflag;
-    private static Primitive a;
-    private static Primitive b;
-    private static Primitive c;
-    private static Primitive d;
+    private static Primitive keydownheld;
+    private static Primitive keyleftheld;
+    private static Primitive keyrightheld;
+    private static Primitive keyupheld;
     private static Primitive keyq;
-    private static Primitive e;
+    private static Primitive keyspaceheld;
     private static Primitive mouseleft;
     private static Primitive mouseright;
     private static Primitive framerate;
@@ -817,12 +817,12 @@ internal sealed class _SmallBasicProgram
         updownflag = 0;
         mouseleftflag = 0;
         mouserightflag = 0;
-        a = "False";
-        b = "False";
-        c = "False";
-        d = "False";
+        keydownheld = "False";
+        keyleftheld = "False";
+        keyrightheld = "False";
+        keyupheld = "False";
         keyq = "False";
-        e = "False";
+        keyspaceheld = "False";
         mouseleft = "False";
         mouseright = "False";
         playercanbehit = "True";
@@ -903,37 +903,37 @@ internal sealed class _SmallBasicProgram
 
     internal static void onkeydown()
     {
-        if ((Primitive.ConvertToBoolean(Primitive.op_And((GraphicsWindow.LastKey == "Up"), (d == "False"))))==true)
+        if ((Primitive.ConvertToBoolean(Primitive.op_And((GraphicsWindow.LastKey == "Up"), (keyupheld == "False"))))==true)
         {
-            d = "True";
+            keyupheld = "True";
             updownflag = 1;
         }
         else
         {
-            if ((Primitive.ConvertToBoolean(Primitive.op_And((GraphicsWindow.LastKey == "Down"), (a == "False"))))==true)
+            if ((Primitive.ConvertToBoolean(Primitive.op_And((GraphicsWindow.LastKey == "Down"), (keydownheld == "False"))))==true)
             {
-                a = "True";
+                keydownheld = "True";
                 updownflag = 3;
             }
             ;
         }
-        if ((Primitive.ConvertToBoolean(Primitive.op_And((GraphicsWindow.LastKey == "Left"), (b == "False"))))==true)
+        if ((Primitive.ConvertToBoolean(Primitive.op_And((GraphicsWindow.LastKey == "Left"), (keyleftheld == "False"))))==true)
         {
-            b = "True";
+            keyleftheld = "True";
             keyflag = 4;
         }
         else
         {
-            if ((Primitive.ConvertToBoolean(Primitive.op_And((GraphicsWindow.LastKey == "Right"), (c == "False"))))==true)
+            if ((Primitive.ConvertToBoolean(Primitive.op_And((GraphicsWindow.LastKey == "Right"), (keyrightheld == "False"))))==true)
             {
-                c = "True";
+                keyrightheld = "True";
                 keyflag = 2;
             }
             ;
         }
-        if ((Primitive.ConvertToBoolean(Primitive.op_And((GraphicsWindow.LastKey == "Space"), (e == "False"))))==true)
+        if ((Primitive.ConvertToBoolean(Primitive.op_And((GraphicsWindow.LastKey == "Space"), (keyspaceheld == "False"))))==true)
         {
-            e = "True";
+            keyspaceheld = "True";
             keyflag = 5;
         }
         ;
@@ -948,31 +948,31 @@ internal sealed class _SmallBasicProgram
     {
         if ((Primitive.ConvertToBoolean(GraphicsWindow.LastKey == "Up"))==true)
         {
-            d = "False";
+            keyupheld = "False";
         }
         else
         {
             if ((Primitive.ConvertToBoolean(GraphicsWindow.LastKey == "Down"))==true)
             {
-                a = "False";
+                keydownheld = "False";
             }
             else
             {
                 if ((Primitive.ConvertToBoolean(GraphicsWindow.LastKey == "Left"))==true)
                 {
-                    b = "False";
+                    keyleftheld = "False";
                 }
                 else
                 {
                     if ((Primitive.ConvertToBoolean(GraphicsWindow.LastKey == "Right"))==true)
                     {
-                        c = "False";
+                        keyrightheld = "False";
                     }
                     else
                     {
                         if ((Primitive.ConvertToBoolean(GraphicsWindow.LastKey == "Space"))==true)
                         {
-                            e = "False";
+                            keyspaceheld = "False";
                         }
                         else
                         {
