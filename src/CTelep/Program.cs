@@ -566,9 +566,9 @@ internal sealed class _SmallBasicProgram
     internal static void moveframe4()
     {
         playerxarray = targetxarray;
-        playerx = levelleft + (playerxarray * 30);
+        playerx = levelleft + (playerxarray * boxsize);
         playeryarray = targetyarray;
-        playery = leveltop + (playeryarray * 30);
+        playery = leveltop + (playeryarray * boxsize);
         Shapes.Move(player, playerx, playery);
     }
 
@@ -677,7 +677,7 @@ internal sealed class _SmallBasicProgram
         validmove = "True";
         targetxarray = playerxarray + jumplength;
         targettype = Primitive.GetArrayValue(Primitive.GetArrayValue(levelarray, targetyarray), targetxarray);
-        if ((Primitive.ConvertToBoolean(targetxarray > 10))==true)
+        if ((Primitive.ConvertToBoolean(targetxarray > levelwidthinsquares))==true)
         {
             ismovehappening = "False";
         }
