@@ -873,7 +873,7 @@ internal sealed class _SmallBasicProgram
         Shapes.HideShape(Primitive.GetArrayValue(cursor, 1));
         GraphicsWindow.BrushColor = GraphicsWindow.GetColorFromRGB(255, 0, 255);
         // player images added
-        playerimage = Primitive.SetArrayValue(ImageList.LoadImage(Program.Directory + ((Primitive)(@"/Player.png"))), playerimage, 1);
+        playerimage = Primitive.SetArrayValue(ImageList.LoadImage(Program.Directory + @"/Player.png"), playerimage, 1);
         player = Primitive.SetArrayValue(Shapes.AddImage(Primitive.GetArrayValue(playerimage, 1)), player, 1);
         Shapes.HideShape(Primitive.GetArrayValue(player, 1));
         player = Primitive.GetArrayValue(player, 1);
